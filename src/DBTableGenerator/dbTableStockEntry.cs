@@ -1,0 +1,165 @@
+using System;
+using System.Data;
+
+namespace VetisApiGetter.DBTableGenerator
+{
+    /// <summary>
+    /// Builds the "StockEntry" table from a stock entry list response: one row per journal entry,
+    /// with batch dates and packaging flattened into fixed columns.
+    /// </summary>
+    class dbTableStockEntry
+    {
+        private VetisApiGetter.ResponseClassesDeclaration.StockList.Envelope envelope;
+        public dbTableStockEntry(VetisApiGetter.ResponseClassesDeclaration.StockList.Envelope envelope) { this.envelope = envelope; }
+
+        /// <summary>
+        /// Throws a NullReferenceException if any level of the envelope path above the StockEntry
+        /// list is null; only an absent StockEntry list yields an empty table.
+        /// </summary>
+        public DataTable CreateDbTable()
+        { 
+            DataTable table = new DataTable("StockEntry");
+            // Опишем будующие столбцы предствленного документа -----------------------------------
+            {
+                // Every later assignment indexes columns by these exact strings, so a renamed
+                // header here must be renamed in the row code too or the indexer throws.
+                table.Columns.Add("GUID записи складского журнала");
+                table.Columns.Add("Номер записи складского журнала");
+                table.Columns.Add("Наименование продукции");
+                table.Columns.Add("Объём в КГ");
+                table.Columns.Add("Дата производства");
+                table.Columns.Add("Срок годности");
+                table.Columns.Add("Скоропорт");
+                table.Columns.Add("Количество штук");
+                table.Columns.Add("Количество коробок");
+                table.Columns.Add("Статус версии записи журнала");
+                table.Columns.Add("Дата создания записи журнала");
+                table.Columns.Add("Дата изменения записи журнала");
+                table.Columns.Add("Тип продукции");
+                table.Columns.Add("GUID продукции");
+                table.Columns.Add("GUID вида продукции");
+                table.Columns.Add("GTIN");
+                table.Columns.Add("BatchNumber");
+                table.Columns.Add("Уровень упаковки(2)");
+                table.Columns.Add("Идентификатор упаковки");
+                table.Columns.Add("EAN13");
+                table.Columns.Add("Уровень упаковки(4)");
+                table.Columns.Add("Идентификатор упаковки по классификатору ЕК 013 - 2010(ред.1)");
+                table.Columns.Add("EAN13(4)");
+                table.Columns.Add("EAN128(4)");
+                table.Columns.Add("GUID связанного  ВСД.");
+            }
+            {
+                if (this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry != null) foreach (var row_0 in this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry)
+                    {
+                        DataRow row = null;
+                        {
+                            row = table.NewRow();
+                            // Nested Batch, ProductItem, Product and SubProduct are read without
+                            // null checks, so an entry missing any of them stops the whole table.
+                            row["GUID записи складского журнала"] = row_0.Guid;
+                            row["Номер записи складского журнала"] = row_0.EntryNumber;
+                            row["Наименование продукции"] = row_0.Batch.ProductItem.Name;
+                            row["Объём в КГ"] = row_0.Batch.Volume;
+                            row["Статус версии записи журнала"] = row_0.Status;
+                            row["Дата создания записи журнала"] = row_0.CreateDate;
+                            row["Дата изменения записи журнала"] = row_0.UpdateDate;
+                            row["Тип продукции"] = row_0.Batch.ProductType;
+                            row["GUID продукции"] = row_0.Batch.Product.Guid;
+                            row["GUID вида продукции"] = row_0.Batch.SubProduct.Guid;
+                            row["GTIN"] = row_0.Batch.ProductItem.GlobalID;
+                            row["BatchNumber"] = row_0.Batch.BatchID;
+                            // Only a null FirstDate is skipped; the cell is then left empty. The
+                            // date is parsed from a "day.month.year" string under the current
+                            // culture, e.g. 5, 3, 2020 gives "5.3.2020", which parses only where
+                            // the culture accepts dots in that order.
+                            if (row_0.Batch.DateOfProduction.FirstDate != null)
+                            {
+                                row["Дата производства"] = DateTime.Parse(row_0.Batch.DateOfProduction.FirstDate.Day + "."
+                                                         + row_0.Batch.DateOfProduction.FirstDate.Month + "."
+                                                         + row_0.Batch.DateOfProduction.FirstDate.Year).ToShortDateString();
+                            }
+                            // Same rule as the production date: a null FirstDate leaves the
+                            // shelf-life cell empty, otherwise the text is parsed under the
+                            // current culture.
+                            if (row_0.Batch.ExpiryDate.FirstDate != null)
+                            {
+                                row["Срок годности"] = DateTime.Parse(row_0.Batch.ExpiryDate.FirstDate.Day + "."
+                                                         + row_0.Batch.ExpiryDate.FirstDate.Month + "."
+                                                         + row_0.Batch.ExpiryDate.FirstDate.Year).ToShortDateString();
+                            }
+                            // Only the exact lowercase string "true" counts as perishable; null,
+                            // "True" or anything else is shown as not perishable.
+                            row["Скоропорт"] = row_0.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
+                            // Packages are matched by level: level "2" fills the piece columns and
+                            // level "4" fills the box columns. A second package of the same level
+                            // overwrites the first.
+                            if(row_0.Batch.PackageList.Package != null) foreach(var item in row_0.Batch.PackageList.Package)
+                                {
+                                    switch (item.Level)
+                                    {
+                                        case "2":
+                                            {
+                                                row["Количество штук"] = item.Quantity;
+                                                row["Уровень упаковки(2)"] = item.Level;
+                                                row["Идентификатор упаковки"] = item.PackingType.GlobalID;
+                                                // ProductMarks is iterated without a null check,
+                                                // unlike the package list, so a package with no
+                                                // marks collection throws.
+                                                foreach (var marks in item.ProductMarks)
+                                                {
+                                                    // Only EAN13 marks are kept at this level; if
+                                                    // several appear, the last one wins.
+                                                    if(marks.Class == "EAN13")
+                                                    {
+                                                        row["EAN13"] = marks.Text;
+                                                    }
+                                                }
+                                            }
+                                            break;
+
+                                        case "4":
+                                            {
+                                                row["Количество коробок"] = item.Quantity;
+                                                row["Уровень упаковки(4)"] = item.Level;
+                                                row["Идентификатор упаковки по классификатору ЕК 013 - 2010(ред.1)"] = item.PackingType.GlobalID;
+                                                // At level 4 both EAN13 and EAN128 marks are kept,
+                                                // each in its own column, with the last of each
+                                                // class winning.
+                                                foreach (var marks in item.ProductMarks)
+                                                {
+                                                    if (marks.Class == "EAN13")
+                                                    {
+                                                        row["EAN13(4)"] = marks.Text;
+                                                    }
+                                                    else if (marks.Class == "EAN128")
+                                                    {
+                                                        row["EAN128(4)"] = marks.Text;
+                                                    }
+                                                }
+                                            }
+                                            break;
+
+                                        // Any other level clears both quantity columns, even ones
+                                        // filled by an earlier level "2" or "4" package of the
+                                        // same entry, so the result depends on package order.
+                                        default:
+                                            {
+                                                row["Количество штук"] = "";
+                                                row["Количество коробок"] = "";
+                                            }
+                                            break;
+                                    }
+                                }
+                            // The row is added even when there are no packages, leaving the
+                            // packaging columns empty.
+                            table.Rows.Add(row);
+                        }
+                    }
+            }
+            
+            return table;
+        }
+
+    }
+}

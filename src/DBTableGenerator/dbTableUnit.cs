@@ -1,0 +1,44 @@
+using System;
+using System.Data;
+
+namespace VetisApiGetter.DBTableGenerator
+{
+    /// <summary>
+    /// Builds the "UnitList" table from a unit list response: one row per unit of measure with its
+    /// identifier, active flag and name.
+    /// </summary>
+    class dbTableUnit
+    {
+        private VetisApiGetter.ResponseClassesDeclaration.UnitList.Envelope envelope;
+        public dbTableUnit(VetisApiGetter.ResponseClassesDeclaration.UnitList.Envelope envelope) { this.envelope = envelope; }
+
+        /// <summary>
+        /// A null Unit list gives an empty table with columns; a null level above it throws.
+        /// </summary>
+        public DataTable CreateDbTable()
+        {
+            DataTable table = new DataTable("UnitList");
+            // Опишем будующие столбцы предствленного документа -----------------------------------
+            {
+                table.Columns.Add("Глобальный идентификатор единицы измерения");
+                table.Columns.Add("Активная");
+                table.Columns.Add("Наименование единицы измерения");
+            }
+            {
+                if (this.envelope.Body.GetUnitListResponse.UnitList.Unit != null) foreach (var row_0 in this.envelope.Body.GetUnitListResponse.UnitList.Unit)
+                    {
+                        DataRow row = null;
+                        {
+                            row = table.NewRow();
+                            row["Глобальный идентификатор единицы измерения"] = row_0.Guid;
+                            row["Активная"] = row_0.Active;
+                            row["Наименование единицы измерения"] = row_0.Name;
+                            table.Rows.Add(row);
+                        }
+                    }
+            }
+            return table;
+        }
+
+    }
+}

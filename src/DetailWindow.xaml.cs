@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Windows;
+using VetisApiGetter.ResponseClassesDeclaration.StockList;
+
+namespace VetisApiGetter
+{
+    /// <summary>
+    /// Логика взаимодействия для DetailWindow.xaml
+    /// </summary>
+    public partial class DetailWindow : Window
+    {
+        private string rowGuid;
+        Envelope envelope;
+        /// <summary>
+        /// The envelope must already hold a deserialized stock list response, and rowGuid selects
+        /// which entry in it is shown.
+        /// </summary>
+        public DetailWindow(string rowGuid, Envelope envelope)
+        {
+            this.rowGuid = rowGuid;
+            this.envelope = envelope;
+            // InitializeComponent must run before FillFields, because the text boxes are created
+            // by InitializeComponent.
+            InitializeComponent();
+            FillFields();
+        }
+
+        /// <summary>
+        /// Copies the stock entry whose Guid equals rowGuid into the read-only fields. If the list
+        /// is empty nothing is shown; if the guid is not found a message is shown.
+        /// </summary>
+        private void FillFields()
+        {
+            if (envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry != null)
+            {
+                // If more than one entry has the same guid, only the first one is displayed.
+                StockEntry tmp = envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry.Where(t => t.Guid == rowGuid).FirstOrDefault();
+                if (tmp != null)
+                {
+                    entryNumber.Text = tmp.EntryNumber;
+                    guid.Text = tmp.Guid;
+                    status.Text = tmp.Status;
+                    createDate.Text = tmp.CreateDate;
+                    updateDate.Text = tmp.UpdateDate;
+                    productType.Text = tmp.Batch.ProductType;
+                    productGuid.Text = tmp.Batch.Product.Guid;
+                    subproductGuid.Text = tmp.Batch.SubProduct.Guid;
+                    globalID.Text = tmp.Batch.ProductItem.GlobalID;
+                    name.Text = tmp.Batch.ProductItem.Name;
+                    volume.Text = tmp.Batch.Volume;
+                    if (tmp.Batch.DateOfProduction.FirstDate != null)
+                    {
+                        // Builds a "day.month.year" string and parses it with the current culture.
+                        // For example, Day 5, Month 3, Year 2020 gives "5.3.2020", which reads as
+                        // 5 March only where the culture puts the day first.
+                        dateOfProduction.Text = DateTime.Parse(tmp.Batch.DateOfProduction.FirstDate.Day + "." + tmp.Batch.DateOfProduction.FirstDate.Month + "." + tmp.Batch.DateOfProduction.FirstDate.Year).ToShortDateString();
+                    }
+                    if (tmp.Batch.ExpiryDate.FirstDate != null)
+                    {
+                        expiryDate.Text = DateTime.Parse(tmp.Batch.ExpiryDate.FirstDate.Day + "." + tmp.Batch.ExpiryDate.FirstDate.Month + "." + tmp.Batch.ExpiryDate.FirstDate.Year).ToShortDateString();
+                    }
+                    // Only the exact lowercase text "true" counts as perishable; any other value,
+                    // including a missing one, shows as not perishable.
+                    perishable.Text = tmp.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
+                    batchID.Text = tmp.Batch.BatchID;
+                    if (tmp.Batch.PackageList.Package != null)
+                    {
+                        foreach (Package package in tmp.Batch.PackageList.Package)
+                        {
+                            // Only packaging levels 2 and 4 have their own fields. If several
+                            // packages share a level, the last one wins.
+                            switch (package.Level)
+                            {
+                                case "2":
+                                    {
+                                        level2.Text = package.Level;
+                                        globalID2.Text = package.PackingType.GlobalID;
+                                        quantity2.Text = package.Quantity;
+                                        foreach (ProductMarks productMark in package.ProductMarks)
+                                        {
+                                            if (productMark.Class == "EAN13")
+                                            {
+                                                productMarksEAN13_2.Text = productMark.Text;
+                                            }
+                                        }
+                                    }
+                                    break;
+                                case "4":
+                                    {
+                                        level4.Text = package.Level;
+                                        globalID4.Text = package.PackingType.GlobalID;
+                                        quantity4.Text = package.Quantity;
+                                        foreach (ProductMarks productMark in package.ProductMarks)
+                                        {
+                                            if (productMark.Class == "EAN13")
+                                            {
+                                                productMarksEAN13_4.Text = productMark.Text;
+                                            }
+                                            else if (productMark.Class == "EAN128")
+                                            {
+                                                productMarksEAN128_4.Text = productMark.Text;
+                                            }
+                                        }
+                                    }
+                                    break;
+                                // Any other level resets both level fields to "--", even if a
+                                // level 2 or 4 package was already shown earlier in the same loop.
+                                default:
+                                    {
+                                        level2.Text = "--";
+                                        level4.Text = "--";
+                                    }
+                                    break;
+                            }
+                        }
+                    }
+                    uuid.Text = "";
+                }
+                else
+                {
+                    MessageBox.Show("Сток не найден.");
+                }
+
+            }
+        }
+    }
+}
