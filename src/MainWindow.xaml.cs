@@ -751,7 +751,7 @@ namespace VetisApiGetter {
             // A request proceeds when either the combo box or the server passed to the constructor
             // names a circuit. If both are empty, only a log line, or a message box in interface
             // mode, is produced.
-            if (cbChooseServer.Text == "" && _vetisServer == "") {
+            if (cbChooseServer.Text == "" && string.IsNullOrEmpty(_vetisServer)) {
                 lw.Write($"{DateTime.Now} Не выбран контур");
                 if (fromInterface) MessageBox.Show("Выберите контур");
             }

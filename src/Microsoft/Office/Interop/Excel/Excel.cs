@@ -60,7 +60,7 @@ namespace Microsoft.Office.Interop.Excel
 		/// </summary>
 		[global::System.Runtime.CompilerServices.IndexerName("_Default")]
 		[global::System.Runtime.InteropServices.DispId(0)]
-		object this[[global::System.Runtime.InteropServices.In] [global::System.Runtime.InteropServices.Optional] [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object RowIndex, [global::System.Runtime.InteropServices.In] [global::System.Runtime.InteropServices.Optional] [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object ColumnIndex]
+		dynamic this[[global::System.Runtime.InteropServices.In] [global::System.Runtime.InteropServices.Optional] [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object RowIndex, [global::System.Runtime.InteropServices.In] [global::System.Runtime.InteropServices.Optional] [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object ColumnIndex]
 		{
 			[MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig, MethodCodeType = MethodCodeType.Runtime)]
 			[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)]
@@ -112,5 +112,93 @@ namespace Microsoft.Office.Interop.Excel
 		[global::System.Runtime.InteropServices.DispId(181)]
 		[global::System.Runtime.InteropServices.LCIDConversion(1)]
 		global::Microsoft.Office.Interop.Excel.Workbook Add([global::System.Runtime.InteropServices.In] [global::System.Runtime.InteropServices.Optional] [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Template);
+	}
+
+	/// <summary>
+	/// Excel's _Application, dispatched by DispId. It names ApplicationClass as its coclass, so
+	/// "new Application()" starts Excel.
+	/// </summary>
+	[global::System.Runtime.InteropServices.TypeIdentifier]
+	[global::System.Runtime.InteropServices.Guid("000208D5-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+	[global::System.Runtime.InteropServices.CoClass(typeof(global::Microsoft.Office.Interop.Excel.ApplicationClass))]
+	[global::System.Runtime.InteropServices.ComImport]
+	public interface Application
+	{
+		[global::System.Runtime.InteropServices.DispId(572)]
+		global::Microsoft.Office.Interop.Excel.Workbooks Workbooks
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+			[global::System.Runtime.InteropServices.DispId(572)]
+			get;
+		}
+
+		[global::System.Runtime.InteropServices.DispId(558)]
+		bool Visible
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[global::System.Runtime.InteropServices.DispId(558)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: global::System.Runtime.InteropServices.In]
+			[global::System.Runtime.InteropServices.DispId(558)]
+			set;
+		}
+	}
+
+	/// <summary>
+	/// Excel.Application's coclass; creating it starts Excel through COM.
+	/// </summary>
+	[global::System.Runtime.InteropServices.Guid("00024500-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
+	[global::System.Runtime.InteropServices.ComImport]
+	public class ApplicationClass
+	{
+	}
+
+	[global::System.Runtime.InteropServices.TypeIdentifier]
+	[global::System.Runtime.InteropServices.Guid("000208DA-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+	[global::System.Runtime.InteropServices.ComImport]
+	public interface Workbook
+	{
+		[global::System.Runtime.InteropServices.DispId(485)]
+		global::Microsoft.Office.Interop.Excel.Sheets Sheets
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+			[global::System.Runtime.InteropServices.DispId(485)]
+			get;
+		}
+	}
+
+	/// <summary>
+	/// Excel's _Worksheet, dispatched by DispId; Cells and Columns both give the sheet's whole
+	/// range.
+	/// </summary>
+	[global::System.Runtime.InteropServices.TypeIdentifier]
+	[global::System.Runtime.InteropServices.Guid("000208D8-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+	[global::System.Runtime.InteropServices.ComImport]
+	public interface Worksheet
+	{
+		[global::System.Runtime.InteropServices.DispId(238)]
+		global::Microsoft.Office.Interop.Excel.Range Cells
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+			[global::System.Runtime.InteropServices.DispId(238)]
+			get;
+		}
+
+		[global::System.Runtime.InteropServices.DispId(241)]
+		global::Microsoft.Office.Interop.Excel.Range Columns
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+			[global::System.Runtime.InteropServices.DispId(241)]
+			get;
+		}
 	}
 }
