@@ -151,7 +151,6 @@ namespace Microsoft.Office.Interop.Excel
 	/// Excel.Application's coclass; creating it starts Excel through COM.
 	/// </summary>
 	[global::System.Runtime.InteropServices.Guid("00024500-0000-0000-C000-000000000046")]
-	[global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
 	[global::System.Runtime.InteropServices.ComImport]
 	public class ApplicationClass
 	{
