@@ -706,8 +706,7 @@ namespace VetisApiGetter {
                             // and the third page returns 500, so 2000 + 500 = 2500 stops the
                             // recursion. Each page overwrites the same per-product file.
                             if (int.Parse(offSet) + cnt < total) {
-                                lw.Write($"{DateTime.Now} Запрос sendReqSubProductList со сдвигом {offSet}" +
-                                         1000);
+                                lw.Write($"{DateTime.Now} Запрос sendReqSubProductList со сдвигом {int.Parse(offSet) + 1000}");
                                 sendReqSubProductList(productGuid, productNrec, fromInterface, productType,
                                     (int.Parse(offSet) + 1000).ToString());
                             }

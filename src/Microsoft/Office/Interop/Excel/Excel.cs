@@ -17,6 +17,7 @@ namespace Microsoft.Office.Interop.Excel
 	/// </summary>
 	[global::System.Runtime.InteropServices.TypeIdentifier]
 	[global::System.Runtime.InteropServices.Guid("000208D7-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
 	[global::System.Runtime.InteropServices.ComImport]
 	public interface Sheets : global::System.Collections.IEnumerable
 	{
@@ -100,6 +101,7 @@ namespace Microsoft.Office.Interop.Excel
 	[global::System.Reflection.DefaultMember("_Default")]
 	[global::System.Runtime.InteropServices.TypeIdentifier]
 	[global::System.Runtime.InteropServices.Guid("000208DB-0000-0000-C000-000000000046")]
+	[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
 	[global::System.Runtime.InteropServices.ComImport]
 	public interface Workbooks : global::System.Collections.IEnumerable
 	{
