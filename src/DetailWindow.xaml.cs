@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using VetisApiGetter.ResponseClassesDeclaration.StockList;
@@ -51,14 +52,13 @@ namespace VetisApiGetter
                     volume.Text = tmp.Batch.Volume;
                     if (tmp.Batch.DateOfProduction.FirstDate != null)
                     {
-                        // Builds a "day.month.year" string and parses it with the current culture.
-                        // For example, Day 5, Month 3, Year 2020 gives "5.3.2020", which reads as
-                        // 5 March only where the culture puts the day first.
-                        dateOfProduction.Text = DateTime.Parse(tmp.Batch.DateOfProduction.FirstDate.Day + "." + tmp.Batch.DateOfProduction.FirstDate.Month + "." + tmp.Batch.DateOfProduction.FirstDate.Year).ToShortDateString();
+                        // Builds a "day.month.year" string and parses it with the Russian culture.
+                        // For example, Day 5, Month 3, Year 2020 gives "5.3.2020", 5 March.
+                        dateOfProduction.Text = DateTime.Parse(tmp.Batch.DateOfProduction.FirstDate.Day + "." + tmp.Batch.DateOfProduction.FirstDate.Month + "." + tmp.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                     }
                     if (tmp.Batch.ExpiryDate.FirstDate != null)
                     {
-                        expiryDate.Text = DateTime.Parse(tmp.Batch.ExpiryDate.FirstDate.Day + "." + tmp.Batch.ExpiryDate.FirstDate.Month + "." + tmp.Batch.ExpiryDate.FirstDate.Year).ToShortDateString();
+                        expiryDate.Text = DateTime.Parse(tmp.Batch.ExpiryDate.FirstDate.Day + "." + tmp.Batch.ExpiryDate.FirstDate.Month + "." + tmp.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                     }
                     // Only the exact lowercase text "true" counts as perishable; any other value,
                     // including a missing one, shows as not perishable.
@@ -77,7 +77,7 @@ namespace VetisApiGetter
                                         level2.Text = package.Level;
                                         globalID2.Text = package.PackingType.GlobalID;
                                         quantity2.Text = package.Quantity;
-                                        foreach (ProductMarks productMark in package.ProductMarks)
+                                        if (package.ProductMarks != null) foreach (ProductMarks productMark in package.ProductMarks)
                                         {
                                             if (productMark.Class == "EAN13")
                                             {
@@ -91,7 +91,7 @@ namespace VetisApiGetter
                                         level4.Text = package.Level;
                                         globalID4.Text = package.PackingType.GlobalID;
                                         quantity4.Text = package.Quantity;
-                                        foreach (ProductMarks productMark in package.ProductMarks)
+                                        if (package.ProductMarks != null) foreach (ProductMarks productMark in package.ProductMarks)
                                         {
                                             if (productMark.Class == "EAN13")
                                             {
@@ -104,12 +104,12 @@ namespace VetisApiGetter
                                         }
                                     }
                                     break;
-                                // Any other level resets both level fields to "--", even if a
-                                // level 2 or 4 package was already shown earlier in the same loop.
+                                // Any other level sets to "--" the level fields that no level 2
+                                // or 4 package has filled.
                                 default:
                                     {
-                                        level2.Text = "--";
-                                        level4.Text = "--";
+                                        if (level2.Text == "") level2.Text = "--";
+                                        if (level4.Text == "") level4.Text = "--";
                                     }
                                     break;
                             }

@@ -82,12 +82,11 @@ namespace VetisApiGetter {
 
         /// <summary>
         /// Column 0 of the selected row is taken as the entry GUID, and `result` is the last
-        /// deserialized stock list. A row whose first cell is not a string, such as DBNull, only
-        /// shows a message.
+        /// deserialized stock list. No current row, the new-row placeholder, or a row whose first
+        /// cell is not a string, such as DBNull, only shows a message.
         /// </summary>
         private void DgStock_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e) {
-            var item = (DataRowView) dgStock.CurrentItem;
-            if (item.Row.ItemArray[0] is string guid) {
+            if (dgStock.CurrentItem is DataRowView item && item.Row.ItemArray[0] is string guid) {
                 var d = new DetailWindow(guid, result);
                 d.Show();
             }
@@ -139,10 +138,10 @@ namespace VetisApiGetter {
                         var xDoc = XDocument.Load(s);
                         var appl = xDoc.Descendants().Where(element => element.Name.LocalName == "application")
                             .FirstOrDefault();
-                        var appId = appl.Descendants()
+                        var appId = appl?.Descendants()
                             .Where(element => element.Name.LocalName == "applicationId")
                             .FirstOrDefault();
-                        tbApplicationId.Text = appId.Value;
+                        tbApplicationId.Text = appId?.Value ?? "";
                     }
 
                     if (tbApplicationId.Text != "") {
@@ -239,12 +238,9 @@ namespace VetisApiGetter {
             }
         }
 
-        /// <summary>
-        /// Unlike sendReq, `willWrite` is not reset to true here. Once it has been cleared by an
-        /// unchecked box or a connection error, it stays false for later catalogue requests in the
-        /// same window.
-        /// </summary>
         public void sendReq2() {
+            willWrite = true;
+
             if (cbWillWrite.IsChecked == false) {
                 willWrite = false;
                 lw.Write($"{DateTime.Now} Запись в базу отключена");
@@ -289,11 +285,10 @@ namespace VetisApiGetter {
                     var response = RequestSender.CallWebService(xmldoc, circuit);
                     using (var s = response.GetResponseStream()) {
                         documentResult = new XDocument();
-                        // Unlike the stock journal loop, the comparison here is `<`, so at most
-                        // attempts − 1 loads are tried. With attempts = 1 the loop body never runs
-                        // and nothing is loaded. Every retry reads the same response stream again
-                        // rather than sending a new request.
-                        while (documentResult.Root == null && requestNumber < attempts) {
+                        // As in the stock journal loop, at most `attempts` loads are tried. Every
+                        // retry reads the same response stream again rather than sending a new
+                        // request.
+                        while (documentResult.Root == null && requestNumber <= attempts) {
                             documentResult = XDocument.Load(s);
                             if (documentResult.Root == null) {
                                 pbSend.Dispatcher.Invoke(() => pbSend.Value = requestNumber * 20,
@@ -371,7 +366,7 @@ namespace VetisApiGetter {
 
                     var response = RequestSender.CallWebService(xmldoc, circuit);
                     using (var s = response.GetResponseStream())
-                        while (documentResult.FirstNode == null && requestNumber < attempts) {
+                        while (documentResult.FirstNode == null && requestNumber <= attempts) {
                             documentResult = XDocument.Load(s);
                             if (documentResult.Root == null) {
                                 requestNumber++;
@@ -412,6 +407,7 @@ namespace VetisApiGetter {
                 else {
                     var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
+                    circuit = null;
                     foreach (Circuit item in section.Circuit)
                         if (item.name == _vetisServer)
                             circuit = item;
@@ -426,9 +422,8 @@ namespace VetisApiGetter {
                     }
 
                     if (circuit != null) {
-                        // An empty applicationId skips polling entirely. The submit response must
-                        // contain both an application and an applicationId element, or the lookup
-                        // above throws.
+                        // An empty applicationId, as from a response with no application or
+                        // applicationId element, skips polling entirely.
                         var applicationId = "";
 
                         var requestGenerator = new XmlRequestGenerator(circuit);
@@ -439,10 +434,10 @@ namespace VetisApiGetter {
                             var appl = xDoc.Descendants()
                                 .Where(element => element.Name.LocalName == "application")
                                 .FirstOrDefault();
-                            var appId = appl.Descendants()
+                            var appId = appl?.Descendants()
                                 .Where(element => element.Name.LocalName == "applicationId")
                                 .FirstOrDefault();
-                            applicationId = appId.Value;
+                            applicationId = appId?.Value ?? "";
                         }
 
                         if (applicationId != "") {
@@ -499,8 +494,7 @@ namespace VetisApiGetter {
                     }
                     else {
                         // This is reached only when no configured circuit name equals
-                        // _vetisServer. That can happen because `circuit` was never reset and
-                        // still holds an earlier match or null.
+                        // _vetisServer.
                         lw.Write($"{DateTime.Now} Выбранный контур не найден в настройках приложения");
                     }
                 }
@@ -529,7 +523,7 @@ namespace VetisApiGetter {
                 var response = RequestSender.CallWebService(xmldoc, circuit);
                 using (var s = response.GetResponseStream()) {
                     documentResult = new XDocument();
-                    while (documentResult.Root == null && requestNumber < attempts) {
+                    while (documentResult.Root == null && requestNumber <= attempts) {
                         documentResult = XDocument.Load(s);
                         if (documentResult.Root == null) {
                             pbSend.Dispatcher.Invoke(() => pbSend.Value = requestNumber * 20,
@@ -599,7 +593,7 @@ namespace VetisApiGetter {
                 var response = RequestSender.CallWebService(xmldoc, circuit);
                 using (var s = response.GetResponseStream()) {
                     documentResult = new XDocument();
-                    while (documentResult.Root == null && requestNumber < attempts) {
+                    while (documentResult.Root == null && requestNumber <= attempts) {
                         documentResult = XDocument.Load(s);
                         if (documentResult.Root == null) {
                             if (fromInterface) pbSend.Dispatcher.Invoke(() => pbSend.Value = requestNumber * 20,
@@ -663,7 +657,7 @@ namespace VetisApiGetter {
 
                 var response = RequestSender.CallWebService(xmldoc, circuit);
                 using (var s = response.GetResponseStream()) {
-                    while (documentResult.Root == null && requestNumber < attempts) {
+                    while (documentResult.Root == null && requestNumber <= attempts) {
                         documentResult = XDocument.Load(s);
                         if (documentResult.Root == null) {
                             requestNumber++;
@@ -729,6 +723,7 @@ namespace VetisApiGetter {
             }
 
             circuit = null;
+            willWrite = true;
 
             if (cbWillWrite.IsChecked == false) {
                 willWrite = false;
@@ -785,14 +780,13 @@ namespace VetisApiGetter {
                 range.Value2 = dgStock.Columns[i].Header;
             }
 
-            // Only cells whose generated content is a TextBlock are written. Any other cell type
-            // is left empty in the sheet.
+            // The values are read from the rows' data, not from the drawn cells, so rows that
+            // virtualization has not drawn are written too. The new-row placeholder is skipped.
             for (var i = 0; i < dgStock.Columns.Count; i++)
                 for (var j = 0; j < dgStock.Items.Count; j++)
-                    if (
-                        dgStock.Columns[i].GetCellContent(dgStock.Items[j]) is System.Windows.Controls.TextBlock cnt) {
+                    if (dgStock.Items[j] is DataRowView row) {
                         Excel.Range range = ws.Cells[j + 2, i + 1];
-                        range.Value2 = cnt.Text;
+                        range.Value2 = Convert.ToString(row[dgStock.Columns[i].SortMemberPath]);
                     }
 
             ws.Columns.AutoFit();

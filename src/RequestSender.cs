@@ -21,9 +21,10 @@ namespace VetisApiGetter
             HttpWebRequest request = CreateWebRequest(url, actionName, credentials);
             InsertSoapEnvelopeIntoWebRequest(xmlrequest, request);
             IAsyncResult _Result = request.BeginGetResponse(null, null);
-            // Waiting on the handle makes this call synchronous. EndGetResponse rethrows HTTP and
-            // network errors to the caller.
-            _Result.AsyncWaitHandle.WaitOne();
+            // Waiting on the handle makes this call synchronous. A response that does not come
+            // within the request's Timeout aborts the request. EndGetResponse rethrows HTTP and
+            // network errors, and the abort, to the caller.
+            if (!_Result.AsyncWaitHandle.WaitOne(request.Timeout)) request.Abort();
             WebResponse response = request.EndGetResponse(_Result);
             return response;
         }

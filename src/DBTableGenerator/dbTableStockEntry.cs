@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 
 namespace VetisApiGetter.DBTableGenerator
 {
@@ -70,23 +71,22 @@ namespace VetisApiGetter.DBTableGenerator
                             row["GTIN"] = row_0.Batch.ProductItem.GlobalID;
                             row["BatchNumber"] = row_0.Batch.BatchID;
                             // Only a null FirstDate is skipped; the cell is then left empty. The
-                            // date is parsed from a "day.month.year" string under the current
-                            // culture, e.g. 5, 3, 2020 gives "5.3.2020", which parses only where
-                            // the culture accepts dots in that order.
+                            // date is parsed from a "day.month.year" string under the Russian
+                            // culture, e.g. 5, 3, 2020 gives "5.3.2020", 5 March, on any machine.
                             if (row_0.Batch.DateOfProduction.FirstDate != null)
                             {
                                 row["Дата производства"] = DateTime.Parse(row_0.Batch.DateOfProduction.FirstDate.Day + "."
                                                          + row_0.Batch.DateOfProduction.FirstDate.Month + "."
-                                                         + row_0.Batch.DateOfProduction.FirstDate.Year).ToShortDateString();
+                                                         + row_0.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                             }
                             // Same rule as the production date: a null FirstDate leaves the
                             // shelf-life cell empty, otherwise the text is parsed under the
-                            // current culture.
+                            // Russian culture.
                             if (row_0.Batch.ExpiryDate.FirstDate != null)
                             {
                                 row["Срок годности"] = DateTime.Parse(row_0.Batch.ExpiryDate.FirstDate.Day + "."
                                                          + row_0.Batch.ExpiryDate.FirstDate.Month + "."
-                                                         + row_0.Batch.ExpiryDate.FirstDate.Year).ToShortDateString();
+                                                         + row_0.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                             }
                             // Only the exact lowercase string "true" counts as perishable; null,
                             // "True" or anything else is shown as not perishable.
@@ -103,10 +103,7 @@ namespace VetisApiGetter.DBTableGenerator
                                                 row["Количество штук"] = item.Quantity;
                                                 row["Уровень упаковки(2)"] = item.Level;
                                                 row["Идентификатор упаковки"] = item.PackingType.GlobalID;
-                                                // ProductMarks is iterated without a null check,
-                                                // unlike the package list, so a package with no
-                                                // marks collection throws.
-                                                foreach (var marks in item.ProductMarks)
+                                                if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
                                                 {
                                                     // Only EAN13 marks are kept at this level; if
                                                     // several appear, the last one wins.
@@ -126,7 +123,7 @@ namespace VetisApiGetter.DBTableGenerator
                                                 // At level 4 both EAN13 and EAN128 marks are kept,
                                                 // each in its own column, with the last of each
                                                 // class winning.
-                                                foreach (var marks in item.ProductMarks)
+                                                if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
                                                 {
                                                     if (marks.Class == "EAN13")
                                                     {
@@ -140,13 +137,12 @@ namespace VetisApiGetter.DBTableGenerator
                                             }
                                             break;
 
-                                        // Any other level clears both quantity columns, even ones
-                                        // filled by an earlier level "2" or "4" package of the
-                                        // same entry, so the result depends on package order.
+                                        // Any other level marks the quantity columns that no
+                                        // level "2" or "4" package has filled as empty.
                                         default:
                                             {
-                                                row["Количество штук"] = "";
-                                                row["Количество коробок"] = "";
+                                                if (row.IsNull("Количество штук")) row["Количество штук"] = "";
+                                                if (row.IsNull("Количество коробок")) row["Количество коробок"] = "";
                                             }
                                             break;
                                     }
