@@ -648,7 +648,7 @@ namespace VetisApiGetter {
             if (circuit != null) {
                 var requestGenerator = new XmlRequestGenerator(circuit);
                 var xmldoc =
-                    requestGenerator.getSubProductByProductListResponse(productGuid, offSet);
+                    requestGenerator.getSubProductByProductListRequest(productGuid, offSet);
 
                 XDocument documentResult = new XDocument();
                 var attempts = int.Parse(circuit.requestAttempts);

@@ -203,12 +203,10 @@ namespace VetisApiGetter
         }
 
         /// <summary>
-        /// Despite the Response suffix in its name, this builds a
-        /// getSubProductByProductListRequest. It asks for a page of at most 1000 items starting at
-        /// offSet, so callers page by advancing the offset, for example "0", then "1000", then
-        /// "2000".
+        /// Asks for a page of at most 1000 items starting at offSet, so callers page by advancing
+        /// the offset, for example "0", then "1000", then "2000".
         /// </summary>
-        public XmlDocument getSubProductByProductListResponse(string productGuid, string offSet)
+        public XmlDocument getSubProductByProductListRequest(string productGuid, string offSet)
         {
             XmlDocument envelope = new XmlDocument();
             envelope.LoadXml(" \r\n" +
