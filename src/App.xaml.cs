@@ -76,7 +76,7 @@ namespace VetisApiGetter
                                 // catalogue loop below.
                                 if ((circuit.endpointUrl == "https://api.vetrf.ru/platform/services/2.1/ProductService" || circuit.endpointUrl == "https://api2.vetrf.ru:8002/platform/services/2.1/ProductService") && circuit.dbProductItemsTn != "")
                                 {
-                                    main.sendReq2Auto();
+                                    main.sendReqProductItemListAuto();
                                 }
                                 else if (circuit.endpointUrl == "https://api2.vetrf.ru:8002/platform/services/2.1/DictionaryService" || circuit.endpointUrl == "https://api.vetrf.ru/platform/services/2.1/DictionaryService")
                                 {

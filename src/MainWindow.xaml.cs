@@ -14,7 +14,7 @@ using ProductByTypeList = VetisApiGetter.ResponseClassesDeclaration.ProductByTyp
 using VetisApiGetter.ResponseClassesDeclaration.ProductItem;
 using UnitList = VetisApiGetter.ResponseClassesDeclaration.UnitList;
 using StockListResponse = VetisApiGetter.ResponseClassesDeclaration.StockList.Envelope;
-using Env = VetisApiGetter.ResponseClassesDeclaration.SubProductByProductList.Envelope;
+using SubProductListResponse = VetisApiGetter.ResponseClassesDeclaration.SubProductByProductList.Envelope;
 using Excel = Microsoft.Office.Interop.Excel;
 using Window = System.Windows.Window;
 
@@ -31,8 +31,8 @@ namespace VetisApiGetter {
 
         private string _vetisServer;
 
-        private StockListResponse result;
-        private Envelope result2;
+        private StockListResponse stockList;
+        private Envelope productItemList;
         
         public MainWindow() {
             InitializeComponent();
@@ -77,18 +77,18 @@ namespace VetisApiGetter {
             dgStock.ItemsSource = null;
             dgStock.Items.Clear();
             dgStock.Items.Refresh();
-            if (HasInetConnection()) sendReq2();
+            if (HasInetConnection()) sendReqProductItemList();
         }
 
         /// <summary>
-        /// Column 0 of the selected row is taken as the entry GUID, and `result` is the last
+        /// Column 0 of the selected row is taken as the entry GUID, and `stockList` is the last
         /// deserialized stock list. No current row, the new-row placeholder, or a row whose first
         /// cell is not a string, such as DBNull, only shows a message.
         /// </summary>
         private void DgStock_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e) {
             if (dgStock.CurrentItem is DataRowView item && item.Row.ItemArray[0] is string guid) {
-                var d = new DetailWindow(guid, result);
-                d.Show();
+                var detailWindow = new DetailWindow(guid, stockList);
+                detailWindow.Show();
             }
             else {
                 MessageBox.Show("GUID не указан.");
@@ -173,10 +173,10 @@ namespace VetisApiGetter {
                                 documentResult = XDocument.Load(s);
                                 var appl2 = documentResult.Descendants()
                                     .Where(element => element.Name.LocalName == "application").FirstOrDefault();
-                                var result = appl2.Descendants()
+                                var applicationStatus = appl2.Descendants()
                                     .Where(element => element.Name.LocalName == "status")
                                     .FirstOrDefault();
-                                if (result.Value == "COMPLETED") {
+                                if (applicationStatus.Value == "COMPLETED") {
                                     status = true;
 
                                     pbSend.Value = 100;
@@ -194,14 +194,13 @@ namespace VetisApiGetter {
                                     using (var fs = new FileStream(
                                         Environment.CurrentDirectory + "/stockEntryElementList.xml", FileMode.Open)
                                     ) {
-                                        this.result =
-                                            (StockListResponse) serializer.Deserialize(fs);
+                                        stockList = (StockListResponse) serializer.Deserialize(fs);
                                     }
 
                                     // The table column order matters downstream. DbWriter binds
                                     // columns 0–24 positionally, and the double-click handler
                                     // treats column 0 as the entry GUID.
-                                    dbTable = new dbTableStockEntry(this.result).CreateDbTable();
+                                    dbTable = new dbTableStockEntry(stockList).CreateDbTable();
                                     dgStock.AutoGenerateColumns = true;
                                     dgStock.ItemsSource = dbTable.DefaultView;
                                     dgStock.Items.Refresh();
@@ -238,7 +237,7 @@ namespace VetisApiGetter {
             }
         }
 
-        public void sendReq2() {
+        public void sendReqProductItemList() {
             willWrite = true;
 
             if (cbWillWrite.IsChecked == false) {
@@ -311,10 +310,10 @@ namespace VetisApiGetter {
 
                                 using (var fs = new FileStream(
                                     Environment.CurrentDirectory + "/productItemList.xml", FileMode.Open)) {
-                                    result2 = (Envelope) serializer.Deserialize(fs);
+                                    productItemList = (Envelope) serializer.Deserialize(fs);
                                 }
 
-                                dbTable = new dbTableProductItem(result2).CreateDbTable();
+                                dbTable = new dbTableProductItem(productItemList).CreateDbTable();
                                 dgStock.AutoGenerateColumns = true;
                                 dgStock.ItemsSource = dbTable.DefaultView;
                                 dgStock.Items.Refresh();
@@ -328,7 +327,7 @@ namespace VetisApiGetter {
         }
 
         //метод для автоматического запроса справочника с которым работаем
-        public void sendReq2Auto() {
+        public void sendReqProductItemListAuto() {
             // The automatic catalogue request always uses the circuit named "testProduct",
             // whatever server was passed to the constructor.
             _vetisServer = "testProduct";
@@ -337,7 +336,7 @@ namespace VetisApiGetter {
             if (!TestInetConnection.ConnectionAvailable("http://www.google.com"))
                 lw.Write($"{DateTime.Now} no internet connection");
             else if (_vetisServer == "" || _vetisServer == null)
-                lw.Write($"{DateTime.Now} не выбран контур (sendReq2Auto)");
+                lw.Write($"{DateTime.Now} не выбран контур (sendReqProductItemListAuto)");
             else {
                 var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
@@ -382,10 +381,10 @@ namespace VetisApiGetter {
                                 using (var fs =
                                     new FileStream(Environment.CurrentDirectory + "/productItemList.xml",
                                         FileMode.Open)) {
-                                    result2 = (Envelope) serializer.Deserialize(fs);
+                                    productItemList = (Envelope) serializer.Deserialize(fs);
                                 }
 
-                                dbTable = new dbTableProductItem(result2).CreateDbTable();
+                                dbTable = new dbTableProductItem(productItemList).CreateDbTable();
                                 if (willWrite) DbWriteProducts(documentResult, dbTable);
                             }
                         }
@@ -455,10 +454,10 @@ namespace VetisApiGetter {
                                     documentResult = XDocument.Load(s);
                                     var appl2 = documentResult.Descendants()
                                         .Where(element => element.Name.LocalName == "application").FirstOrDefault();
-                                    var result = appl2.Descendants()
+                                    var applicationStatus = appl2.Descendants()
                                         .Where(element => element.Name.LocalName == "status")
                                         .FirstOrDefault();
-                                    if (result.Value == "COMPLETED") {
+                                    if (applicationStatus.Value == "COMPLETED") {
                                         status = true;
 
                                         documentResult.Save("stockEntryElementList.xml");
@@ -470,10 +469,10 @@ namespace VetisApiGetter {
                                         using (var fs = new FileStream(
                                             Environment.CurrentDirectory + "/stockEntryElementList.xml",
                                             FileMode.Open)) {
-                                            this.result = (StockListResponse) serializer.Deserialize(fs);
+                                            stockList = (StockListResponse) serializer.Deserialize(fs);
                                         }
 
-                                        dbTable = new dbTableStockEntry(this.result).CreateDbTable();
+                                        dbTable = new dbTableStockEntry(stockList).CreateDbTable();
                                         if (willWrite) DbWriter(documentResult, dbTable);
                                     }
                                     else {
@@ -671,15 +670,15 @@ namespace VetisApiGetter {
                             documentResult.Save(Environment.CurrentDirectory +
                                                 $"/subProducts/subProductList_{productType}_{productGuid}.xml");
 
-                            Env result;
-                            var serializer = new XmlSerializer(typeof(Env));
+                            SubProductListResponse result;
+                            var serializer = new XmlSerializer(typeof(SubProductListResponse));
                             DataTable dbTable;
 
                             using (var fs = new FileStream(
                                 Environment.CurrentDirectory +
                                 $"/subProducts/subProductList_{productType}_{productGuid}.xml",
                                 FileMode.Open)) {
-                                result = (Env) serializer.Deserialize(fs);
+                                result = (SubProductListResponse) serializer.Deserialize(fs);
                             }
 
                             dbTable = new dbTableSubProductList(result).CreateDbTable();
@@ -1037,9 +1036,9 @@ namespace VetisApiGetter {
                         // barcode leaves the stored references unchanged.
                         string updateProduct =
                             $"update {circuit.dbProductItemsTn} set f$katmcnrec = dbo.toComp({katmcNrec}),f$katotpedNrec = dbo.toComp({katotpedNrec}) where f$GUID = @guid";
-                        var commandInsert = new SqlCommand(updateProduct, _connection);
-                        commandInsert.Parameters.AddWithValue("@guid", Convert.ToString(row.ItemArray[0]));
-                        commandInsert.ExecuteNonQuery();
+                        var commandUpdate = new SqlCommand(updateProduct, _connection);
+                        commandUpdate.Parameters.AddWithValue("@guid", Convert.ToString(row.ItemArray[0]));
+                        commandUpdate.ExecuteNonQuery();
                     }
                 }
             }
