@@ -49,12 +49,12 @@ namespace VetisApiGetter
                             StartupCircuitConfigSection CircuitsList = (StartupCircuitConfigSection)ConfigurationManager.GetSection("CircuitsList");
                             // No break, so if several profiles have the same name, the last match
                             // is used.
-                            foreach (Circuit tmp in CircuitsList.Circuit)
+                            foreach (Circuit item in CircuitsList.Circuits)
                             {
-                                if (tmp.name == args[1])
+                                if (item.name == args[1])
                                 {
                                     isValidCircuit = true;
-                                    circuit = tmp;
+                                    circuit = item;
                                 }
                             }
                         }

@@ -52,7 +52,7 @@ namespace VetisApiGetter {
         private void fillServers() {
             var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
-            foreach (Circuit item in section.Circuit) cbChooseServer.Items.Add(item.name);
+            foreach (Circuit item in section.Circuits) cbChooseServer.Items.Add(item.name);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace VetisApiGetter {
             else {
                 var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
-                foreach (Circuit item in section.Circuit)
+                foreach (Circuit item in section.Circuits)
                     if (item.name == cbChooseServer.Text)
                         circuit = item;
 
@@ -251,7 +251,7 @@ namespace VetisApiGetter {
             else {
                 var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
-                foreach (Circuit item in section.Circuit)
+                foreach (Circuit item in section.Circuits)
                     if (item.name == cbChooseServer.Text)
                         circuit = item;
 
@@ -340,7 +340,7 @@ namespace VetisApiGetter {
             else {
                 var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
-                foreach (Circuit item in section.Circuit)
+                foreach (Circuit item in section.Circuits)
                     if (item.name == _vetisServer)
                         circuit = item;
 
@@ -407,7 +407,7 @@ namespace VetisApiGetter {
                     var section = (StartupCircuitConfigSection) ConfigurationManager.GetSection("CircuitsList");
 
                     circuit = null;
-                    foreach (Circuit item in section.Circuit)
+                    foreach (Circuit item in section.Circuits)
                         if (item.name == _vetisServer)
                             circuit = item;
 
@@ -753,7 +753,7 @@ namespace VetisApiGetter {
 
                 // Either name may match. When several entries match, the last one in configuration
                 // order wins.
-                foreach (Circuit item in section.Circuit)
+                foreach (Circuit item in section.Circuits)
                     if (item.name == cbChooseServer.Text || item.name == _vetisServer) {
                         lw.Write(
                             $"{DateTime.Now} vetis Контур - {(cbChooseServer.Text == "" ? _vetisServer : cbChooseServer.Text)}");

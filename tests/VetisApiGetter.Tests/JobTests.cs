@@ -156,7 +156,7 @@ namespace VetisApiGetter.Tests
         {
             var map = new ExeConfigurationFileMap { ExeConfigFilename = DataPath("App.config") };
             Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            var circuits = ((StartupCircuitConfigSection)config.GetSection("CircuitsList")).Circuit.Cast<Circuit>().ToDictionary(circuit => circuit.name);
+            var circuits = ((StartupCircuitConfigSection)config.GetSection("CircuitsList")).Circuits.Cast<Circuit>().ToDictionary(circuit => circuit.name);
 
             Assert.NotNull(config.ConnectionStrings.ConnectionStrings["ConnectionString"]);
             Assert.Equal("https://api.vetrf.ru/platform/services/2.1/ProductService", circuits["testProduct"].endpointUrl);

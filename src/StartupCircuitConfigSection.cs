@@ -10,7 +10,7 @@ namespace VetisApiGetter
     public class StartupCircuitConfigSection : ConfigurationSection
     {
         [ConfigurationProperty("Circuits")]
-        public CircuitCollection Circuit
+        public CircuitCollection Circuits
         {
             get { return ((CircuitCollection)(base["Circuits"])); }
         }
