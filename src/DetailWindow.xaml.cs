@@ -36,37 +36,37 @@ namespace VetisApiGetter
             if (envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry != null)
             {
                 // If more than one entry has the same guid, only the first one is displayed.
-                StockEntry tmp = envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry.Where(t => t.Guid == rowGuid).FirstOrDefault();
-                if (tmp != null)
+                StockEntry stockEntry = envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry.Where(t => t.Guid == rowGuid).FirstOrDefault();
+                if (stockEntry != null)
                 {
-                    entryNumber.Text = tmp.EntryNumber;
-                    guid.Text = tmp.Guid;
-                    status.Text = tmp.Status;
-                    createDate.Text = tmp.CreateDate;
-                    updateDate.Text = tmp.UpdateDate;
-                    productType.Text = tmp.Batch.ProductType;
-                    productGuid.Text = tmp.Batch.Product.Guid;
-                    subproductGuid.Text = tmp.Batch.SubProduct.Guid;
-                    globalID.Text = tmp.Batch.ProductItem.GlobalID;
-                    name.Text = tmp.Batch.ProductItem.Name;
-                    volume.Text = tmp.Batch.Volume;
-                    if (tmp.Batch.DateOfProduction.FirstDate != null)
+                    entryNumber.Text = stockEntry.EntryNumber;
+                    guid.Text = stockEntry.Guid;
+                    status.Text = stockEntry.Status;
+                    createDate.Text = stockEntry.CreateDate;
+                    updateDate.Text = stockEntry.UpdateDate;
+                    productType.Text = stockEntry.Batch.ProductType;
+                    productGuid.Text = stockEntry.Batch.Product.Guid;
+                    subproductGuid.Text = stockEntry.Batch.SubProduct.Guid;
+                    globalID.Text = stockEntry.Batch.ProductItem.GlobalID;
+                    name.Text = stockEntry.Batch.ProductItem.Name;
+                    volume.Text = stockEntry.Batch.Volume;
+                    if (stockEntry.Batch.DateOfProduction.FirstDate != null)
                     {
                         // Builds a "day.month.year" string and parses it with the Russian culture.
                         // For example, Day 5, Month 3, Year 2020 gives "5.3.2020", 5 March.
-                        dateOfProduction.Text = DateTime.Parse(tmp.Batch.DateOfProduction.FirstDate.Day + "." + tmp.Batch.DateOfProduction.FirstDate.Month + "." + tmp.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
+                        dateOfProduction.Text = DateTime.Parse(stockEntry.Batch.DateOfProduction.FirstDate.Day + "." + stockEntry.Batch.DateOfProduction.FirstDate.Month + "." + stockEntry.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                     }
-                    if (tmp.Batch.ExpiryDate.FirstDate != null)
+                    if (stockEntry.Batch.ExpiryDate.FirstDate != null)
                     {
-                        expiryDate.Text = DateTime.Parse(tmp.Batch.ExpiryDate.FirstDate.Day + "." + tmp.Batch.ExpiryDate.FirstDate.Month + "." + tmp.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
+                        expiryDate.Text = DateTime.Parse(stockEntry.Batch.ExpiryDate.FirstDate.Day + "." + stockEntry.Batch.ExpiryDate.FirstDate.Month + "." + stockEntry.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                     }
                     // Only the exact lowercase text "true" counts as perishable; any other value,
                     // including a missing one, shows as not perishable.
-                    perishable.Text = tmp.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
-                    batchID.Text = tmp.Batch.BatchID;
-                    if (tmp.Batch.PackageList.Package != null)
+                    perishable.Text = stockEntry.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
+                    batchID.Text = stockEntry.Batch.BatchID;
+                    if (stockEntry.Batch.PackageList.Package != null)
                     {
-                        foreach (Package package in tmp.Batch.PackageList.Package)
+                        foreach (Package package in stockEntry.Batch.PackageList.Package)
                         {
                             // Only packaging levels 2 and 4 have their own fields. If several
                             // packages share a level, the last one wins.

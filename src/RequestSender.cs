@@ -20,13 +20,12 @@ namespace VetisApiGetter
             string actionName = "GetResponse";
             HttpWebRequest request = CreateWebRequest(url, actionName, credentials);
             InsertSoapEnvelopeIntoWebRequest(xmlrequest, request);
-            IAsyncResult _Result = request.BeginGetResponse(null, null);
+            IAsyncResult asyncResult = request.BeginGetResponse(null, null);
             // Waiting on the handle makes this call synchronous. A response that does not come
             // within the request's Timeout aborts the request. EndGetResponse rethrows HTTP and
             // network errors, and the abort, to the caller.
-            if (!_Result.AsyncWaitHandle.WaitOne(request.Timeout)) request.Abort();
-            WebResponse response = request.EndGetResponse(_Result);
-            return response;
+            if (!asyncResult.AsyncWaitHandle.WaitOne(request.Timeout)) request.Abort();
+            return request.EndGetResponse(asyncResult);
         }
         private static HttpWebRequest CreateWebRequest(string url, string action, NetworkCredential credentials)
         {

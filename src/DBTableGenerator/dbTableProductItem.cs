@@ -31,25 +31,22 @@ namespace VetisApiGetter.DBTableGenerator
                 table.Columns.Add("GUID единицы измерения");
             }
             {
-                if (this.envelope.Body.GetProductItemListResponse.ProductItemList.ProductItem != null) foreach (var row_0 in this.envelope.Body.GetProductItemListResponse.ProductItemList.ProductItem)
+                if (this.envelope.Body.GetProductItemListResponse.ProductItemList.ProductItem != null) foreach (var productItem in this.envelope.Body.GetProductItemListResponse.ProductItemList.ProductItem)
                     {
-                        DataRow row = null;
-                        {
-                            row = table.NewRow();
-                            row["Глобальный идентификатор продукции"] = row_0.Guid;
-                            row["Активная"] = row_0.Active;
-                            row["GTIN"] = row_0.GlobalID;
-                            row["Наименование продукции"] = row_0.Name;
-                            row["Артикул"] = row_0.Code;
-                            row["Тип продукции"] = row_0.ProductType;
-                            row["GUID продукции"] = row_0.Product?.Guid;
-                            row["GUID вида продукции"] = row_0.SubProduct?.Guid;
-                            row["GUID типа упаковки"] = row_0.Packaging?.PackagingType?.Guid;
-                            row["Количество единиц в упаковке"] = row_0.Packaging?.Quantity;
-                            row["Объём единицы"] = row_0.Packaging?.Volume;
-                            row["GUID единицы измерения"] = row_0.Packaging?.Unit?.Guid;
-                            table.Rows.Add(row);
-                        }
+                        DataRow row = table.NewRow();
+                        row["Глобальный идентификатор продукции"] = productItem.Guid;
+                        row["Активная"] = productItem.Active;
+                        row["GTIN"] = productItem.GlobalID;
+                        row["Наименование продукции"] = productItem.Name;
+                        row["Артикул"] = productItem.Code;
+                        row["Тип продукции"] = productItem.ProductType;
+                        row["GUID продукции"] = productItem.Product?.Guid;
+                        row["GUID вида продукции"] = productItem.SubProduct?.Guid;
+                        row["GUID типа упаковки"] = productItem.Packaging?.PackagingType?.Guid;
+                        row["Количество единиц в упаковке"] = productItem.Packaging?.Quantity;
+                        row["Объём единицы"] = productItem.Packaging?.Volume;
+                        row["GUID единицы измерения"] = productItem.Packaging?.Unit?.Guid;
+                        table.Rows.Add(row);
                     }
             }
             return table;

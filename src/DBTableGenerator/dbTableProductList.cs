@@ -23,17 +23,14 @@ namespace VetisApiGetter.DBTableGenerator
                 table.Columns.Add("Код ТН ВЭД продукции");
             }
             {
-                if (this.envelope.Body.GetProductByTypeListResponse.ProductList.Product != null) foreach (var row_0 in this.envelope.Body.GetProductByTypeListResponse.ProductList.Product)
+                if (this.envelope.Body.GetProductByTypeListResponse.ProductList.Product != null) foreach (var product in this.envelope.Body.GetProductByTypeListResponse.ProductList.Product)
                     {
-                        DataRow row = null;
-                        {
-                            row = table.NewRow();
-                            row["Глобальный идентификатор продукции"] = row_0.Guid;
-                            row["Активная"] = row_0.Active;
-                            row["Название продукции"] = row_0.Name;
-                            row["Код ТН ВЭД продукции"] = row_0.Code;
-                            table.Rows.Add(row);
-                        }
+                        DataRow row = table.NewRow();
+                        row["Глобальный идентификатор продукции"] = product.Guid;
+                        row["Активная"] = product.Active;
+                        row["Название продукции"] = product.Name;
+                        row["Код ТН ВЭД продукции"] = product.Code;
+                        table.Rows.Add(row);
                     }
             }
             return table;

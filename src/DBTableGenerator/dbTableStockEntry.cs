@@ -51,106 +51,103 @@ namespace VetisApiGetter.DBTableGenerator
                 table.Columns.Add("GUID связанного  ВСД.");
             }
             {
-                if (this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry != null) foreach (var row_0 in this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry)
+                if (this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry != null) foreach (var stockEntry in this.envelope.Body.ReceiveApplicationResultResponse.Application.Result.GetStockEntryListResponse.StockEntryList.StockEntry)
                     {
-                        DataRow row = null;
+                        DataRow row = table.NewRow();
+                        // Nested Batch, ProductItem, Product and SubProduct are read without
+                        // null checks, so an entry missing any of them stops the whole table.
+                        row["GUID записи складского журнала"] = stockEntry.Guid;
+                        row["Номер записи складского журнала"] = stockEntry.EntryNumber;
+                        row["Наименование продукции"] = stockEntry.Batch.ProductItem.Name;
+                        row["Объём в КГ"] = stockEntry.Batch.Volume;
+                        row["Статус версии записи журнала"] = stockEntry.Status;
+                        row["Дата создания записи журнала"] = stockEntry.CreateDate;
+                        row["Дата изменения записи журнала"] = stockEntry.UpdateDate;
+                        row["Тип продукции"] = stockEntry.Batch.ProductType;
+                        row["GUID продукции"] = stockEntry.Batch.Product.Guid;
+                        row["GUID вида продукции"] = stockEntry.Batch.SubProduct.Guid;
+                        row["GTIN"] = stockEntry.Batch.ProductItem.GlobalID;
+                        row["BatchNumber"] = stockEntry.Batch.BatchID;
+                        // Only a null FirstDate is skipped; the cell is then left empty. The
+                        // date is parsed from a "day.month.year" string under the Russian
+                        // culture, e.g. 5, 3, 2020 gives "5.3.2020", 5 March, on any machine.
+                        if (stockEntry.Batch.DateOfProduction.FirstDate != null)
                         {
-                            row = table.NewRow();
-                            // Nested Batch, ProductItem, Product and SubProduct are read without
-                            // null checks, so an entry missing any of them stops the whole table.
-                            row["GUID записи складского журнала"] = row_0.Guid;
-                            row["Номер записи складского журнала"] = row_0.EntryNumber;
-                            row["Наименование продукции"] = row_0.Batch.ProductItem.Name;
-                            row["Объём в КГ"] = row_0.Batch.Volume;
-                            row["Статус версии записи журнала"] = row_0.Status;
-                            row["Дата создания записи журнала"] = row_0.CreateDate;
-                            row["Дата изменения записи журнала"] = row_0.UpdateDate;
-                            row["Тип продукции"] = row_0.Batch.ProductType;
-                            row["GUID продукции"] = row_0.Batch.Product.Guid;
-                            row["GUID вида продукции"] = row_0.Batch.SubProduct.Guid;
-                            row["GTIN"] = row_0.Batch.ProductItem.GlobalID;
-                            row["BatchNumber"] = row_0.Batch.BatchID;
-                            // Only a null FirstDate is skipped; the cell is then left empty. The
-                            // date is parsed from a "day.month.year" string under the Russian
-                            // culture, e.g. 5, 3, 2020 gives "5.3.2020", 5 March, on any machine.
-                            if (row_0.Batch.DateOfProduction.FirstDate != null)
-                            {
-                                row["Дата производства"] = DateTime.Parse(row_0.Batch.DateOfProduction.FirstDate.Day + "."
-                                                         + row_0.Batch.DateOfProduction.FirstDate.Month + "."
-                                                         + row_0.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
-                            }
-                            // Same rule as the production date: a null FirstDate leaves the
-                            // shelf-life cell empty, otherwise the text is parsed under the
-                            // Russian culture.
-                            if (row_0.Batch.ExpiryDate.FirstDate != null)
-                            {
-                                row["Срок годности"] = DateTime.Parse(row_0.Batch.ExpiryDate.FirstDate.Day + "."
-                                                         + row_0.Batch.ExpiryDate.FirstDate.Month + "."
-                                                         + row_0.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
-                            }
-                            // Only the exact lowercase string "true" counts as perishable; null,
-                            // "True" or anything else is shown as not perishable.
-                            row["Скоропорт"] = row_0.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
-                            // Packages are matched by level: level "2" fills the piece columns and
-                            // level "4" fills the box columns. A second package of the same level
-                            // overwrites the first.
-                            if(row_0.Batch.PackageList.Package != null) foreach(var item in row_0.Batch.PackageList.Package)
-                                {
-                                    switch (item.Level)
-                                    {
-                                        case "2":
-                                            {
-                                                row["Количество штук"] = item.Quantity;
-                                                row["Уровень упаковки(2)"] = item.Level;
-                                                row["Идентификатор упаковки"] = item.PackingType.GlobalID;
-                                                if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
-                                                {
-                                                    // Only EAN13 marks are kept at this level; if
-                                                    // several appear, the last one wins.
-                                                    if(marks.Class == "EAN13")
-                                                    {
-                                                        row["EAN13"] = marks.Text;
-                                                    }
-                                                }
-                                            }
-                                            break;
-
-                                        case "4":
-                                            {
-                                                row["Количество коробок"] = item.Quantity;
-                                                row["Уровень упаковки(4)"] = item.Level;
-                                                row["Идентификатор упаковки по классификатору ЕК 013 - 2010(ред.1)"] = item.PackingType.GlobalID;
-                                                // At level 4 both EAN13 and EAN128 marks are kept,
-                                                // each in its own column, with the last of each
-                                                // class winning.
-                                                if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
-                                                {
-                                                    if (marks.Class == "EAN13")
-                                                    {
-                                                        row["EAN13(4)"] = marks.Text;
-                                                    }
-                                                    else if (marks.Class == "EAN128")
-                                                    {
-                                                        row["EAN128(4)"] = marks.Text;
-                                                    }
-                                                }
-                                            }
-                                            break;
-
-                                        // Any other level marks the quantity columns that no
-                                        // level "2" or "4" package has filled as empty.
-                                        default:
-                                            {
-                                                if (row.IsNull("Количество штук")) row["Количество штук"] = "";
-                                                if (row.IsNull("Количество коробок")) row["Количество коробок"] = "";
-                                            }
-                                            break;
-                                    }
-                                }
-                            // The row is added even when there are no packages, leaving the
-                            // packaging columns empty.
-                            table.Rows.Add(row);
+                            row["Дата производства"] = DateTime.Parse(stockEntry.Batch.DateOfProduction.FirstDate.Day + "."
+                                                     + stockEntry.Batch.DateOfProduction.FirstDate.Month + "."
+                                                     + stockEntry.Batch.DateOfProduction.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
                         }
+                        // Same rule as the production date: a null FirstDate leaves the
+                        // shelf-life cell empty, otherwise the text is parsed under the
+                        // Russian culture.
+                        if (stockEntry.Batch.ExpiryDate.FirstDate != null)
+                        {
+                            row["Срок годности"] = DateTime.Parse(stockEntry.Batch.ExpiryDate.FirstDate.Day + "."
+                                                     + stockEntry.Batch.ExpiryDate.FirstDate.Month + "."
+                                                     + stockEntry.Batch.ExpiryDate.FirstDate.Year, CultureInfo.GetCultureInfo("ru-RU")).ToShortDateString();
+                        }
+                        // Only the exact lowercase string "true" counts as perishable; null,
+                        // "True" or anything else is shown as not perishable.
+                        row["Скоропорт"] = stockEntry.Batch.Perishable == "true" ? "Скоропортящаяся" : "Не скоропортящаяся";
+                        // Packages are matched by level: level "2" fills the piece columns and
+                        // level "4" fills the box columns. A second package of the same level
+                        // overwrites the first.
+                        if(stockEntry.Batch.PackageList.Package != null) foreach(var item in stockEntry.Batch.PackageList.Package)
+                            {
+                                switch (item.Level)
+                                {
+                                    case "2":
+                                        {
+                                            row["Количество штук"] = item.Quantity;
+                                            row["Уровень упаковки(2)"] = item.Level;
+                                            row["Идентификатор упаковки"] = item.PackingType.GlobalID;
+                                            if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
+                                            {
+                                                // Only EAN13 marks are kept at this level; if
+                                                // several appear, the last one wins.
+                                                if(marks.Class == "EAN13")
+                                                {
+                                                    row["EAN13"] = marks.Text;
+                                                }
+                                            }
+                                        }
+                                        break;
+
+                                    case "4":
+                                        {
+                                            row["Количество коробок"] = item.Quantity;
+                                            row["Уровень упаковки(4)"] = item.Level;
+                                            row["Идентификатор упаковки по классификатору ЕК 013 - 2010(ред.1)"] = item.PackingType.GlobalID;
+                                            // At level 4 both EAN13 and EAN128 marks are kept,
+                                            // each in its own column, with the last of each
+                                            // class winning.
+                                            if (item.ProductMarks != null) foreach (var marks in item.ProductMarks)
+                                            {
+                                                if (marks.Class == "EAN13")
+                                                {
+                                                    row["EAN13(4)"] = marks.Text;
+                                                }
+                                                else if (marks.Class == "EAN128")
+                                                {
+                                                    row["EAN128(4)"] = marks.Text;
+                                                }
+                                            }
+                                        }
+                                        break;
+
+                                    // Any other level marks the quantity columns that no
+                                    // level "2" or "4" package has filled as empty.
+                                    default:
+                                        {
+                                            if (row.IsNull("Количество штук")) row["Количество штук"] = "";
+                                            if (row.IsNull("Количество коробок")) row["Количество коробок"] = "";
+                                        }
+                                        break;
+                                }
+                            }
+                        // The row is added even when there are no packages, leaving the
+                        // packaging columns empty.
+                        table.Rows.Add(row);
                     }
             }
             

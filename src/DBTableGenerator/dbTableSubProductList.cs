@@ -27,19 +27,16 @@ namespace VetisApiGetter.DBTableGenerator
                 table.Columns.Add("Код ТН ВЭД вида продукции");
             }
             {
-                if (this.envelope.Body.GetSubProductByProductListResponse.SubProductList.SubProduct != null) foreach (var row_0 in this.envelope.Body.GetSubProductByProductListResponse.SubProductList.SubProduct)
+                if (this.envelope.Body.GetSubProductByProductListResponse.SubProductList.SubProduct != null) foreach (var subProduct in this.envelope.Body.GetSubProductByProductListResponse.SubProductList.SubProduct)
                     {
-                        DataRow row = null;
-                        {
-                            row = table.NewRow();
-                            row["Глобальный идентификатор вида продукции"] = row_0.Guid;
-                            // Values go into string columns, so Active keeps whatever text the
-                            // response gave.
-                            row["Активная"] = row_0.Active;
-                            row["Название вида продукции"] = row_0.Name;
-                            row["Код ТН ВЭД вида продукции"] = row_0.Code;
-                            table.Rows.Add(row);
-                        }
+                        DataRow row = table.NewRow();
+                        row["Глобальный идентификатор вида продукции"] = subProduct.Guid;
+                        // Values go into string columns, so Active keeps whatever text the
+                        // response gave.
+                        row["Активная"] = subProduct.Active;
+                        row["Название вида продукции"] = subProduct.Name;
+                        row["Код ТН ВЭД вида продукции"] = subProduct.Code;
+                        table.Rows.Add(row);
                     }
             }
             return table;

@@ -25,16 +25,13 @@ namespace VetisApiGetter.DBTableGenerator
                 table.Columns.Add("Наименование единицы измерения");
             }
             {
-                if (this.envelope.Body.GetUnitListResponse.UnitList.Unit != null) foreach (var row_0 in this.envelope.Body.GetUnitListResponse.UnitList.Unit)
+                if (this.envelope.Body.GetUnitListResponse.UnitList.Unit != null) foreach (var unit in this.envelope.Body.GetUnitListResponse.UnitList.Unit)
                     {
-                        DataRow row = null;
-                        {
-                            row = table.NewRow();
-                            row["Глобальный идентификатор единицы измерения"] = row_0.Guid;
-                            row["Активная"] = row_0.Active;
-                            row["Наименование единицы измерения"] = row_0.Name;
-                            table.Rows.Add(row);
-                        }
+                        DataRow row = table.NewRow();
+                        row["Глобальный идентификатор единицы измерения"] = unit.Guid;
+                        row["Активная"] = unit.Active;
+                        row["Наименование единицы измерения"] = unit.Name;
+                        table.Rows.Add(row);
                     }
             }
             return table;
