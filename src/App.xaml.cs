@@ -100,7 +100,7 @@ namespace VetisApiGetter
                             }
                             else
                             {
-                                logSender.Write(System.DateTime.Now.ToString() + " Контур с именем " + args[1].ToString() + " не найден в настройках конфигурации");
+                                logSender.Write(System.DateTime.Now.ToString() + " Контур с именем " + args[1] + " не найден в настройках конфигурации");
                             }
                         }
                         else

@@ -13,7 +13,7 @@ namespace VetisApiGetter
         {
             // The folder must exist before Write opens the file. CreateDirectory does nothing if
             // the folder is already there.
-            DirectoryInfo dirInfo = Directory.CreateDirectory(Environment.CurrentDirectory + "\\vetisApiLogs\\");
+            Directory.CreateDirectory(Environment.CurrentDirectory + "\\vetisApiLogs\\");
         }
 
         public void Write(string message)

@@ -16,7 +16,6 @@ using UnitList = VetisApiGetter.ResponseClassesDeclaration.UnitList;
 using StockListResponse = VetisApiGetter.ResponseClassesDeclaration.StockList.Envelope;
 using SubProductListResponse = VetisApiGetter.ResponseClassesDeclaration.SubProductByProductList.Envelope;
 using Excel = Microsoft.Office.Interop.Excel;
-using Window = System.Windows.Window;
 
 namespace VetisApiGetter {
     /// <summary>
@@ -151,9 +150,6 @@ namespace VetisApiGetter {
                         var attempts = int.Parse(circuit.requestAttempts);
                         XDocument documentResult;
 
-                        // This Progress instance is never reported to. The bar is set directly on
-                        // the UI thread.
-                        var progress = new Progress<int>(value => { pbSend.Value = value; });
                         pbSend.Value = 5;
                         pbSend.Visibility = Visibility.Visible;
                         tbProcess.Visibility = Visibility.Visible;
@@ -275,7 +271,6 @@ namespace VetisApiGetter {
                     var timeOut = int.Parse($"{circuit.requestTimeInterval}000");
                     var requestNumber = 1;
 
-                    Progress<int> progress = new Progress<int>(value => { pbSend.Value = value; });
                     pbSend.Value = 5;
                     pbSend.Visibility = Visibility.Visible;
                     tbProcess.Visibility = Visibility.Visible;
@@ -513,7 +508,6 @@ namespace VetisApiGetter {
                 var requestNumber = 1;
 
                 if (fromInterface) {
-                    var progress = new Progress<int>(value => { pbSend.Value = value; });
                     pbSend.Value = 5;
                     pbSend.Visibility = Visibility.Visible;
                     tbProcess.Visibility = Visibility.Visible;
@@ -583,7 +577,6 @@ namespace VetisApiGetter {
                 var requestNumber = 1;
 
                 if (fromInterface) {
-                    var progress = new Progress<int>(value => { pbSend.Value = value; });
                     pbSend.Value = 5;
                     pbSend.Visibility = Visibility.Visible;
                     tbProcess.Visibility = Visibility.Visible;
@@ -823,11 +816,10 @@ namespace VetisApiGetter {
             // first match.
             var sqlExpression2 =
                 $"select dbo.toint64(f$nrec) from {circuit.dbRequestTn} where f$applicationid = @applicationId";
-            long nrec;
 
             var command2 = new SqlCommand(sqlExpression2, _connection);
             command2.Parameters.AddWithValue("@applicationId", appId.Value);
-            nrec = (long) command2.ExecuteScalar();
+            var nrec = (long) command2.ExecuteScalar();
             // An nrec of 0 is treated as "request row not found", and in that case no spec rows
             // are written.
             if (nrec != 0) {
@@ -1081,13 +1073,12 @@ namespace VetisApiGetter {
                     value += percentValue;
                 }
 
-                string nrec;
                 // This attribute-name nrec does not depend on the row, yet it is queried once per
                 // row. It is inlined as a "0x…" literal into the lookup below.
                 string SQLExpression =
                     "select CONVERT(nvarchar(50), a.F$NREC, 1) from T$ATTRNAM a where a.F$WTABLE = 8512 and a.F$NAME = 'GUID'";
                 var command = new SqlCommand(SQLExpression, _connection);
-                nrec = (string) command.ExecuteScalar();
+                var nrec = (string) command.ExecuteScalar();
 
                 // A product is found through the vetis_productsByType view by group, attribute,
                 // name and GUID. A name change on the service side therefore takes the insert
@@ -1176,11 +1167,10 @@ namespace VetisApiGetter {
         /// "0x…" literal.
         /// </summary>
         public void DbWriteSubProductsByProductGuid(string productGuid, string productNrec, DataTable table) {
-            var nrec = "";
             var SQLExpression2 =
                 "select CONVERT(nvarchar(50), a.F$NREC, 1) from T$ATTRNAM a where a.F$WTABLE = 8512 and a.F$NAME = 'GUID'";
             var command = new SqlCommand(SQLExpression2, _connection);
-            nrec = (string) command.ExecuteScalar();
+            var nrec = (string) command.ExecuteScalar();
 
             foreach (DataRow row in table.Rows) {
                 var SQLExpression =

@@ -1,12 +1,4 @@
-using System;
-using System.CodeDom.Compiler;
-using System.Collections;
-using System.Diagnostics.CodeAnalysis;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
-using System.Runtime.InteropServices.ComTypes;
-using System.Security;
 
 namespace Microsoft.Office.Interop.Excel
 {
